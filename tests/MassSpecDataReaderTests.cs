@@ -131,5 +131,122 @@ namespace Tests
             Assert.Throws<ArgumentOutOfRangeException>(() =>
                 m_reader.GetBPC(1.0, -0.5, MSScanType.All, IonPolarity.Mixed, IonizationMode.IonModeMixed));
         }
+
+        [Fact]
+        public void SpectrumAtARetentionTimeIsTheNearestScanAsStoredOrAsPeaks()
+        {
+            IBDASpecData stored = m_reader.GetSpectrum(0.9, MSScanType.All, IonPolarity.Mixed, IonizationMode.IonModeMixed, null);
+            IBDASpecData peaks = m_reader.GetSpectrum(0.9, MSScanType.All, IonPolarity.Mixed, IonizationMode.IonModeMixed, new MsdrPeakFilter());
+
+            Assert.Equal(new double[] { 99, 100, 101, 119, 120, 121 }, stored.XArray);
+            Assert.False(stored.IsDataInMassUnit);
+            Assert.Equal(new double[] { 100, 144 }, peaks.XArray);
+            Assert.Equal(new float[] { 400, 160 }, peaks.YArray);
+        }
+
+        [Fact]
+        public void SpectrumOfOneRangeOrSeveralRangesSumsTheirScans()
+        {
+            MinMaxRange firstTwo = new MinMaxRange();
+            firstTwo.Min = 0.4;
+            firstTwo.Max = 1.1;
+            MinMaxRange msms = new MinMaxRange();
+            msms.Min = 1.4;
+            msms.Max = 1.6;
+
+            IBDASpecData one = m_reader.GetSpectrum(firstTwo, new MsdrPeakFilter());
+            IBDASpecData two = m_reader.GetSpectrum(new IRange[] { new CenterWidthRange(0.5, 0), msms }, new MsdrPeakFilter());
+
+            Assert.Equal(new double[] { 100, 144 }, one.XArray);
+            Assert.Equal(new float[] { 600, 240 }, one.YArray);
+            Assert.Equal(new double[] { 100, 121, 144 }, two.XArray);
+            Assert.Equal(new float[] { 200, 60, 80 }, two.YArray);
+        }
+
+        [Fact]
+        public void SpectrumOfAFilterOfOnesOwnWithOrWithoutPeakFilter()
+        {
+            IBDASpecFilter msmsFilter = new BDASpecFilter();
+            msmsFilter.MSScanTypeFilter = MSScanType.ProductIon;
+            IBDASpecFilter negativeInMass = new BDASpecFilter();
+            negativeInMass.IonPolarityFilter = IonPolarity.Negative;
+            negativeInMass.MassUnits = true;
+
+            IBDASpecData[] peaks = m_reader.GetSpectrum(msmsFilter, new MsdrPeakFilter());
+            IBDASpecData[] stored = m_reader.GetSpectrum(negativeInMass);
+
+            Assert.Equal(new double[] { 121 }, peaks[0].XArray);
+            Assert.Equal(MSLevel.MSMS, peaks[0].MSLevelInfo);
+            Assert.Equal(new double[] { 169, 196 }, stored[0].XArray);
+            Assert.Equal(new float[] { 300, 100 }, stored[0].YArray);
+        }
+
+        [Theory]
+        [InlineData(80, 0, 0, new double[] { 100, 144 })]
+        [InlineData(81, 0, 0, new double[] { 100 })]
+        [InlineData(0, 40, 0, new double[] { 100, 144 })]
+        [InlineData(0, 41, 0, new double[] { 100 })]
+        [InlineData(0, 0, 1, new double[] { 100 })]
+        public void PeakFilterDropsPeaksBelowTheAbsoluteOrRelativeThresholdAndBeyondTheMaximumCount(double absolute, double relative,
+                                                                                              int maxNumPeaks, double[] masses)
+        {
+            IMsdrPeakFilter peakFilter = new MsdrPeakFilter();
+            peakFilter.AbsoluteThreshold = absolute;
+            peakFilter.RelativeThreshold = relative;
+            peakFilter.MaxNumPeaks = maxNumPeaks;
+
+            Assert.Equal(masses, m_reader.GetSpectrum(0, peakFilter, null).XArray);
+        }
+
+        [Theory]
+        [InlineData(0, new double[0])]
+        [InlineData(2, new double[] { 121 })]
+        public void RowSpectrumOfAnMSMSScanUsesTheMSMSPeakFilter(int rowNumber, double[] masses)
+        {
+            IMsdrPeakFilter msFilter = new MsdrPeakFilter();
+            msFilter.AbsoluteThreshold = 1000;
+
+            Assert.Equal(masses, m_reader.GetSpectrum(rowNumber, msFilter, new MsdrPeakFilter()).XArray);
+        }
+
+        [Fact]
+        public void PeakStoredSpectrumComesBackInMassUnits()
+        {
+            IMsdrPeakFilter msFilter = new MsdrPeakFilter();
+            msFilter.AbsoluteThreshold = 1000;
+
+            IBDASpecData spectrum = m_reader.GetSpectrum(3, msFilter, null);
+
+            Assert.True(spectrum.IsDataInMassUnit);
+            Assert.Equal(new double[] { 169, 196 }, spectrum.XArray);
+            Assert.Equal(new float[] { 300, 100 }, spectrum.YArray);
+        }
+
+        [Fact]
+        public void NegativeRetentionTimeAndNullSpectrumFilterThrow()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() =>
+                m_reader.GetSpectrum(-0.1, MSScanType.All, IonPolarity.Mixed, IonizationMode.IonModeMixed, null));
+            Assert.Throws<ArgumentNullException>(() => m_reader.GetSpectrum((IBDASpecFilter)null));
+        }
+
+        [Fact]
+        public void MessagesAreFormattedAndRangesCloned()
+        {
+            MinMaxRange range = new MinMaxRange();
+            range.Min = 1;
+            range.Max = 2;
+
+            IRange[] clone = MSUF.RangeArrayClone(new IRange[] { range });
+            MSDAApplicationException exception = Assert.Throws<MSDAApplicationException>(() =>
+                MSUF.ThrowUserMessageError(UserMessageType.Error, "Scan {0} of {1} is missing", 3, "run.d"));
+
+            Assert.NotSame(range, clone[0]);
+            Assert.Equal(2, clone[0].Max);
+            Assert.Null(MSUF.RangeArrayClone(null));
+            Assert.Equal("Peak 2 of 5", MSUF.FormatMessageString("Peak {0} of {1}", 2, 5));
+            Assert.Equal("Peak {x}", MSUF.FormatMessageString("Peak {x}", 2));
+            Assert.Equal("Scan 3 of run.d is missing", exception.Message);
+        }
     }
 }

@@ -5,7 +5,7 @@ using Agilent.MassSpectrometry.DataAnalysis;
 namespace MassSpecDataReaderExample
 {
     /// <summary>
-    /// Opens a mass spec data folder and prints its scan information and chromatograms.
+    /// Opens a mass spec data folder and prints its scan information, chromatograms and peaks.
     /// </summary>
     public class Program
     {
@@ -42,6 +42,24 @@ namespace MassSpecDataReaderExample
                 {
                     PrintChromatogram("EIC " + args[index + 1], chromatograms[index]);
                 }
+            }
+
+            // the peaks of the spectrum at the TIC's highest point
+            IBDAChromData tic = reader.GetTIC();
+            int highest = 0;
+            for (int index = 1; index < tic.YArray.Length; index++)
+            {
+                if (tic.YArray[index] > tic.YArray[highest])
+                {
+                    highest = index;
+                }
+            }
+            IBDASpecData spectrum = reader.GetSpectrum(tic.XArray[highest], MSScanType.All, IonPolarity.Mixed,
+                                                       IonizationMode.IonModeMixed, new MsdrPeakFilter());
+            Console.WriteLine("Peaks at rt {0} (m/z, height)", tic.XArray[highest]);
+            for (int index = 0; index < spectrum.XArray.Length; index++)
+            {
+                Console.WriteLine("  {0}\t{1}", spectrum.XArray[index], spectrum.YArray[index]);
             }
             reader.CloseDataFile();
             return 0;

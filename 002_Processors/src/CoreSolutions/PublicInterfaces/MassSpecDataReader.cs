@@ -211,12 +211,17 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
         IBDASpecData IMsdrDataReader.GetSpectrum(IRange rtRange, [Optional]IMsdrPeakFilter peakFilter)
         {
-            throw new Exception("The method or operation is not implemented.");
+            return (((IMsdrDataReader)this).GetSpectrum(new IRange[1] {rtRange}, peakFilter));
         }
 
         IBDASpecData IMsdrDataReader.GetSpectrum(IRange[] rtRanges, [Optional]IMsdrPeakFilter peakFilter)
         {
-            throw new Exception("The method or operation is not implemented.");
+            IBDASpecFilter spectrumRequest = new BDASpecFilter();
+            spectrumRequest.SpectrumType = SpecType.Cumulative;
+            spectrumRequest.ScanRange = rtRanges;
+
+            IBDASpecData[] requestedSpecData = GetPeakDetectedSpectrum(spectrumRequest, peakFilter);
+            return (requestedSpecData[0]);
         }
 
         IBDASpecData[] IMsdrDataReader.GetSpectrum(IBDASpecFilter specFilter, [Optional]IMsdrPeakFilter peakFilter)
