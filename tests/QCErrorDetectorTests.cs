@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
 using Agilent.MassSpectrometry.Icpms.DataAnalysis;
@@ -18,6 +19,7 @@ namespace Tests
         private string m_folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         private DataRow m_ccvType;
         private DataRow m_mnLimits;
+        private CultureInfo m_culture = CultureInfo.CurrentCulture;
 
         // a reference sample ICV (Mn 10) and a QC sample CCV (Mn 12), CCV checked against ICV: Mn <= ICV * 1.1
         public QCErrorDetectorTests()
@@ -37,6 +39,7 @@ namespace Tests
 
         public void Dispose()
         {
+            CultureInfo.CurrentCulture = m_culture;
             Directory.Delete(m_folder, true);
         }
 
@@ -46,14 +49,8 @@ namespace Tests
             AddSample(1, "Sample", 0, 3);
             AddCompound(3, 2, "As", 75, 2, false, 6);
             AddCompound(2, 2, "As", 75, 2, false, 5);
-            AddCompound(3, 3, "Ge", 72, 1, true, 0)["ISTDRecoveryPercent"] = 95.0;
+            AddIstd(95);
             Add(m_config.Analyte, "GroupID", 1, "QCSampleID", 3, "CompoundID", 2, "QCCheck", true, "MainUpperError1Limit", 1.25);
-            m_ccvType["ISTDTypeID"] = 1;
-            Add(m_config.QCSample, "GroupID", 1, "QCSampleID", 1, "ShortName", "ISTD", "UseError2", false,
-                "FilterCheckOn", false, "MainMeasuredValue", "ISRecoveryPercent", "MainUpperReferenceValue", "ExpectedConcentration",
-                "MainUpperReferenceSign", "<=", "MainError1Flag", "I", "Enable2ndAOF", false, "Enable3rdAOF", false);
-            Add(m_config.Analyte, "GroupID", 1, "QCSampleID", 1, "CompoundID", 3, "QCCheck", true,
-                "MainUpperExpectedValue", 100.0, "MainUpperError1Limit", 1.2);
 
             QuantitationDataSet.BatchRow[] rows = Run(false);
 
@@ -69,6 +66,38 @@ namespace Tests
             Assert.Contains("[ISTD]\nFAIL_LW=0\nFAIL_HG=0\nMASS_NUM=1\nFAILURES=0\nFLAG=I\nItem=ISTD\nTypeNo=1", Ini("errdt.mrg"));
             Assert.Contains("[Step1]\nMASS0=55\nMASS1=72\nNAME0=Mn\nNAME1=Ge\nANALYTE0=55\n\n[Step2]\nMASS0=75", Ini("massinfo.ini"));
             Assert.Contains("[Common]\nQCErrFail=1\nQCErrCrt=0\nQCUnchkd=0\nAOF3=1", Ini("massinfo.ini"));
+        }
+
+        [Fact]
+        public void FailedInternalStandardFailsTheISTDCheckOnly()
+        {
+            m_mnLimits["MainUpperError1Limit"] = 1.5;
+            AddIstd(130);
+
+            QuantitationDataSet.BatchRow[] rows = Run(false);
+
+            Assert.Equal("Pass", rows[1].QCCheckPassFail);
+            Assert.Equal("Fail", rows[1].ISTDCheckPassFail);
+            Assert.Equal("Std", rows[1].FailedQCCriteriaName);
+            Assert.Equal(1, rows[1].NumISTDFailure);
+        }
+
+        [Fact]
+        public void CalibrationCurveReferenceIsTheHighestAndLowestEnabledLevel()
+        {
+            m_ccvType["MainUpperReferenceValue"] = "CalibrationCurveConcentration";
+            m_ccvType["MainLowerReferenceValue"] = "CalibrationCurveConcentration";
+            m_ccvType["MainLowerReferenceSign"] = ">=";
+            m_mnLimits["MainLowerError1Limit"] = 1.0;
+            foreach (object[] level in new[] { new object[] { 2.0, true }, new object[] { 10.0, true }, new object[] { 20.0, false }, new object[] { -1.0, true } })
+            {
+                Add(m_batch.Calibration, "BatchID", 1, "SampleID", 3, "CompoundID", 1, "LevelConcentration", level[0], "LevelEnable", level[1]);
+            }
+
+            Run(false);
+
+            Assert.Contains("HG1=55,FAIL\t1.2000000E+001\t1.0000000E+001\t1.1000000E+000", Ini("errdt.01"));
+            Assert.Contains("LW1=55,PASS\t1.2000000E+001\t2.0000000E+000\t1.0000000E+000", Ini("errdt.01"));
         }
 
         [Theory]
@@ -147,13 +176,15 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(false, 10)]
-        [InlineData(true, 11)]
-        public void ReferenceIsTheLatestEarlierSampleOrTheAverageOfAll(bool average, double reference)
+        [InlineData(false, 10, "en-US")]
+        [InlineData(true, 11, "en-US")]
+        [InlineData(false, 10, "de-DE")]
+        public void ReferenceIsTheLatestEarlierSampleOrTheAverageOfAll(bool average, double reference, string culture)
         {
             AddSample(4, "ICV", 15, 14);
             AddSample(5, "ICV", 1, 9);
             AddSample(6, "ICV", 7, 100)["DisabledFlag"] = true;
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
 
             Run(average);
 
@@ -242,6 +273,18 @@ namespace Tests
         {
             return Add(m_batch.TargetCompound, "BatchID", 1, "SampleID", sampleID, "CompoundID", compoundID,
                 "CompoundName", name, "MZ", mz, "TuneStep", tuneStep, "ISTDFlag", istd, "FQUsedFlag", true, "AverageConcentration", conc);
+        }
+
+        // an internal standard Ge (tune step 1) in the CCV at the recovery given, checked against recovery <= 100 * 1.2
+        private void AddIstd(double recovery)
+        {
+            AddCompound(3, 3, "Ge", 72, 1, true, 0)["ISTDRecoveryPercent"] = recovery;
+            m_ccvType["ISTDTypeID"] = 1;
+            Add(m_config.QCSample, "GroupID", 1, "QCSampleID", 1, "ShortName", "ISTD", "UseError2", false,
+                "FilterCheckOn", false, "MainMeasuredValue", "ISRecoveryPercent", "MainUpperReferenceValue", "ExpectedConcentration",
+                "MainUpperReferenceSign", "<=", "MainError1Flag", "I", "Enable2ndAOF", false, "Enable3rdAOF", false);
+            Add(m_config.Analyte, "GroupID", 1, "QCSampleID", 1, "CompoundID", 3, "QCCheck", true,
+                "MainUpperExpectedValue", 100.0, "MainUpperError1Limit", 1.2);
         }
 
         private QuantitationDataSet.TargetCompoundRow Compound(int sampleID, int compoundID)

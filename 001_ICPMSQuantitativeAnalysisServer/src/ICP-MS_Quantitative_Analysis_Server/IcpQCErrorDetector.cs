@@ -33,8 +33,8 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                 {
                     m_Instance = new IcpQCErrorDetector(dataSet, qcWrapper, batchPath);
                 }
+                return m_Instance;
             }
-            return m_Instance;
         }
 
         public QuantitationDataSet DataSet
@@ -157,7 +157,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
             }
             else
             {
-                string eqBatchFilterString = string.Format("BatchID={0} AND SampleType='{1}' AND AcqDateTime <= #{2}#",
+                string eqBatchFilterString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "BatchID={0} AND SampleType='{1}' AND AcqDateTime <= #{2}#",
                     batchID, sampleType.Replace("'", "''"), referingSampleRow.AcqDateTime);
 
                 QuantitationDataSet.BatchRow[] eqBatchRows = (QuantitationDataSet.BatchRow[])this.m_quantDataSet.Batch.Select(eqBatchFilterString, "AcqDateTime DESC");

@@ -444,7 +444,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
             {
                 m_batchQCResult.allowedISTDFailure = mergedCriteriaInfo[criteriaKey].allowdNum;
                 m_batchQCResult.numISTDFailure = mergedCriteriaInfo[criteriaKey].num_HighError + mergedCriteriaInfo[criteriaKey].num_LowError;
-                m_batchQCResult.qcFail = true;
+                m_batchQCResult.istdFail = true;
                 m_batchQCResult.failedCriteriaName = QCCriteriaName.Std.ToString();
             }
         }

@@ -565,7 +565,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
             switch (valueType)
             {
                 case RefValue.CalibrationCurveConcentration: 
-                    if (isIstd)
+                    if (!isIstd)
                     {
                         if (max_Cal == InvalidValue && min_Cal == InvalidValue)
                         {
