@@ -210,6 +210,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ProfileScanWithNoPointsGivesNoPeaks()
+        {
+            File.AppendAllText(Path.Combine(m_folder, "AcqData", "Scans.txt"), "SCAN 3.0 Scan Positive Esi MS Profile\n");
+            IMsdrDataReader reader = new MassSpecDataReader();
+            Assert.True(reader.OpenDataFile(m_folder));
+
+            Assert.Empty(reader.GetSpectrum(4, new MsdrPeakFilter(), null).XArray);
+        }
+
+        [Fact]
         public void PeakStoredSpectrumComesBackInMassUnits()
         {
             IMsdrPeakFilter msFilter = new MsdrPeakFilter();

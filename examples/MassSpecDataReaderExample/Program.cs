@@ -46,6 +46,11 @@ namespace MassSpecDataReaderExample
 
             // the peaks of the spectrum at the TIC's highest point
             IBDAChromData tic = reader.GetTIC();
+            if (tic.XArray.Length == 0)
+            {
+                reader.CloseDataFile();
+                return 0;
+            }
             int highest = 0;
             for (int index = 1; index < tic.YArray.Length; index++)
             {

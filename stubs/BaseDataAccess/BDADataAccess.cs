@@ -349,6 +349,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                         m_mzRange.Max = Math.Max(m_mzRange.Max, mz);
                     }
                 }
+                if (m_mzRange == null)
+                {
+                    m_mzRange = new MinMaxRange();
+                }
             }
 
             public int ScanCount

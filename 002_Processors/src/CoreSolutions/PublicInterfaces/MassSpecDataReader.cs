@@ -257,7 +257,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             if ((peakMSFilter != null) || (peakMSMSFilter != null))
             {
                 detectPeak = true;
-                loadProfile = false;
+                loadProfile = true;
             }
 
             IBDASpecData requestedSpecData = m_BaseDataAccess.ReadSpectrum(rowNumber, loadProfile);

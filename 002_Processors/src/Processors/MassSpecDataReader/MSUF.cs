@@ -59,6 +59,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 if (messageParameters != null)
                     messageStringBuilder.AppendFormat(formatString, messageParameters);
+                else
+                    messageStringBuilder.Append(formatString);
 
                 messageString = messageStringBuilder.ToString();
             }

@@ -81,6 +81,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 throw new ArgumentNullException("Calibration Parameters");
             }
+            if (xArray.Length == 0)
+            {
+                newXArray = new double[0];
+                newYArray = new float[0];
+                return;
+            }
             Agilent.MassSpectrometry.TofPfWrap pfw = new Agilent.MassSpectrometry.TofPfWrap();
             pfw.SetParameters( m_BaseParams, m_LocateParams, filterParameters );
             Agilent.MassSpectrometry.PeakInfoWrapper[] peakInfo = null; 
