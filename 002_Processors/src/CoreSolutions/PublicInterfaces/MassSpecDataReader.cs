@@ -299,9 +299,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 if (startTime > endTime)
                 {
-                    double savedddStartTime = startTime;
+                    double savedStartTime = startTime;
                     startTime = endTime;
-                    endTime = savedddStartTime;
+                    endTime = savedStartTime;
                 }
                 if (startTime >= 0 && endTime >= startTime)
                 {

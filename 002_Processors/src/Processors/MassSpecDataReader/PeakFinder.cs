@@ -40,15 +40,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 throw new ArgumentNullException("specDataClass");
             }
 
-            double fs = specData.SamplingPeriod;
-            if (fs == 0) fs = 1;
+            double samplingPeriod = specData.SamplingPeriod;
+            if (samplingPeriod == 0) samplingPeriod = 1;
 
             double[] peakXArray = null;
             float[] peakYArray = null;
 
             if (SpecType.MassSpectrum == specData.SpectrumType)
             {
-                CallTOFPeakFinder(specData, filterParameters, specData.AbundanceLimit, fs, out peakXArray, out peakYArray);
+                CallTOFPeakFinder(specData, filterParameters, specData.AbundanceLimit, samplingPeriod, out peakXArray, out peakYArray);
             }
             else
             {
@@ -122,7 +122,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
                 for (int index = 0; index < peakArray.Length; index++)
                 {
-                    Agilent.MassSpectrometry.PeakInfoWrapper peakInfo = (Agilent.MassSpectrometry.PeakInfoWrapper)peakArray[index];
+                    Agilent.MassSpectrometry.PeakInfoWrapper peakInfo = peakArray[index];
                     newYArray[index] = (float)peakInfo.Height;
                     newXArray[index] = calParams.TimeToMass(peakInfo.Center);
                 }
