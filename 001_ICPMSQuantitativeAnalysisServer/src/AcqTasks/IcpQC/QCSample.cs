@@ -124,12 +124,12 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
             }
 
             // QC結果を加味したバッチ単位の成功・失敗情報を作成
-            BatchQCResult prop;
+            BatchQCResult batchQCResult;
             {
-                QCResultWriter writeQCSearch = new QCResultWriter(System.IO.Path.Combine(this.m_batchPath, m_sampleRow.DataFileName), this, m_qcResult.ToArray());
-                writeQCSearch.Write();
-                prop = writeQCSearch.BatchQCResultProp;
-                FillBatchQCResult(m_sampleRow, prop);
+                QCResultWriter resultWriter = new QCResultWriter(System.IO.Path.Combine(this.m_batchPath, m_sampleRow.DataFileName), this, m_qcResult.ToArray());
+                resultWriter.Write();
+                batchQCResult = resultWriter.BatchQCResultProp;
+                FillBatchQCResult(m_sampleRow, batchQCResult);
             }
         }
 
@@ -184,7 +184,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
 
             short finalResult;
             QCConfigDataSet.QCSampleRow qcSample;
-            QCResult[] upperResultArray, lowerResultArray;
+            QCResult[] resultArray, selectedResultArray;
             bool secondErrorOn = true;   // 副判定が使用されているかどうか
             bool isIstd = elemRow.ISTDFlag;
 
@@ -212,14 +212,14 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
 
             if (qcSample.IsUseError2Null())
             {
-                secondErrorOn = false;;
+                secondErrorOn = false;
             }
             else
             {
                 secondErrorOn = qcSample.UseError2;
             }
 
-            upperResultArray = CreateResultArray(elemRow, isIstd, qcSample.FilterCheckOn, secondErrorOn);
+            resultArray = CreateResultArray(elemRow, isIstd, qcSample.FilterCheckOn, secondErrorOn);
             QCConfigDataSet.AnalyteRow qcAnalyteRow = IcpQCErrorDetector.GetInstance().BatchQCDataSet.GetAnalyte(
                                                                                                 qcSample.GroupID, 
                                                                                                 qcSample.QCSampleID, 
@@ -234,7 +234,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
             if (qcAnalyteRow.QCCheck == false)
             {
                 // not checking this element
-                m_qcResult.AddRange(upperResultArray);
+                m_qcResult.AddRange(resultArray);
                 return;
             }
 
@@ -251,8 +251,8 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                                 qcSample.FilterUpperReferenceValue != RefValue.Off.ToString())
                 {
                     GetReferenceValue(ref filterUpperReferenceValue, qcSample.FilterUpperReferenceValue, elemRow, qcAnalyteRow, isIstd, true, false);
-                    lowerResultArray = SelectResultArray(QCSample.LowHigh_High, false, upperResultArray);                    
-                    mainUpperResult = CompareValue(filterMeasuredValue, filterUpperReferenceValue, elemRow, qcSample, qcAnalyteRow, true, false, false, lowerResultArray);
+                    selectedResultArray = SelectResultArray(QCSample.LowHigh_High, false, resultArray);                    
+                    mainUpperResult = CompareValue(filterMeasuredValue, filterUpperReferenceValue, elemRow, qcSample, qcAnalyteRow, true, false, false, selectedResultArray);
                     
                 }
 
@@ -261,8 +261,8 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                                 qcSample.FilterLowerReferenceValue != RefValue.Off.ToString())
                 {
                     GetReferenceValue(ref filterLowerReferenceValue, qcSample.FilterLowerReferenceValue, elemRow, qcAnalyteRow, isIstd, false, false);
-                    lowerResultArray = SelectResultArray(QCSample.LowHigh_Low, false, upperResultArray);                    
-                    mainLowerResult = CompareValue(filterMeasuredValue, filterLowerReferenceValue, elemRow, qcSample, qcAnalyteRow, false, false, false, lowerResultArray);
+                    selectedResultArray = SelectResultArray(QCSample.LowHigh_Low, false, resultArray);                    
+                    mainLowerResult = CompareValue(filterMeasuredValue, filterLowerReferenceValue, elemRow, qcSample, qcAnalyteRow, false, false, false, selectedResultArray);
                 }
 
                 finalResult = GetFinalResult(mainUpperResult, mainLowerResult);
@@ -282,16 +282,16 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                         qcSample.MainUpperReferenceValue != RefValue.Off.ToString())
                 {
                     GetReferenceValue(ref upperReferenceValue, qcSample.MainUpperReferenceValue, elemRow, qcAnalyteRow, isIstd, true, true);
-                    lowerResultArray = SelectResultArray(QCSample.LowHigh_High, true, upperResultArray);
-                    mainUpperResult = CompareValue(rMeasuredValue, upperReferenceValue, elemRow, qcSample, qcAnalyteRow, true, true, secondErrorOn, lowerResultArray);
+                    selectedResultArray = SelectResultArray(QCSample.LowHigh_High, true, resultArray);
+                    mainUpperResult = CompareValue(rMeasuredValue, upperReferenceValue, elemRow, qcSample, qcAnalyteRow, true, true, secondErrorOn, selectedResultArray);
                 }
 
                 if (!qcSample.IsMainLowerReferenceValueNull() && 
                         qcSample.MainLowerReferenceValue != RefValue.Off.ToString())
                 {
                     GetReferenceValue(ref lowerReferenceValue, qcSample.MainLowerReferenceValue, elemRow, qcAnalyteRow, isIstd, false, true);
-                    lowerResultArray = SelectResultArray(QCSample. LowHigh_Low, true, upperResultArray);
-                    mainLowerResult = CompareValue(rMeasuredValue, lowerReferenceValue, elemRow, qcSample, qcAnalyteRow, false, true, secondErrorOn, lowerResultArray);
+                    selectedResultArray = SelectResultArray(QCSample.LowHigh_Low, true, resultArray);
+                    mainLowerResult = CompareValue(rMeasuredValue, lowerReferenceValue, elemRow, qcSample, qcAnalyteRow, false, true, secondErrorOn, selectedResultArray);
                 }
 
                 finalResult = GetFinalResult(mainUpperResult, mainLowerResult);
@@ -311,7 +311,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                 elemRow.QCTotalErrorFlag = elemRow.QCMainCriteriaErrorFlag;
             }
 
-            m_qcResult.AddRange(upperResultArray);
+            m_qcResult.AddRange(resultArray);
         }
 
         private void SetErrorFlags(short error, QCConfigDataSet.QCSampleRow qcRow, QuantitationDataSet.TargetCompoundRow elemRow, bool mainCriteria)
@@ -522,18 +522,18 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                                                     bool applyMultiplier,
                                                     bool isIstd)
         {
-            double referedMulti = 0;
+            double referredMultiplier = 0;
 
             refConc = 0;
 
             conc = InvalidValue;
 
             GetReferredSampleDouble(ref refConc, "AverageConcentration", elemRow.CompoundID, isIstd);
-            GetReferredSampleDouble(ref referedMulti, "Multiplier", elemRow.CompoundID, isIstd);
+            GetReferredSampleDouble(ref referredMultiplier, "Multiplier", elemRow.CompoundID, isIstd);
 
-            if (applyMultiplier && refConc != InvalidValue && referedMulti != InvalidValue)
+            if (applyMultiplier && refConc != InvalidValue && referredMultiplier != InvalidValue)
             {
-                refConc *= referedMulti;
+                refConc *= referredMultiplier;
             }
 
             if (applyMultiplier)
@@ -637,8 +637,8 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                                                     short compoundId, 
                                                     bool isIstd)
         {
-            int SampNum = 0;
-            double GetSampleVal = 0;
+            int sampleNum = 0;
+            double sampleValueSum = 0;
             Agilent.MassSpectrometry.DataAnalysis.Quantitative.QuantitationDataSet.TargetCompoundRow[] rows;
             string where;
             List<Agilent.MassSpectrometry.DataAnalysis.Quantitative.QuantitationDataSet.BatchRow> referringSampleRows;
@@ -666,14 +666,14 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
 
                 if (rows.Length > 0 && rows[0][columnName] != null && rows[0][columnName] is double)
                 {
-                    GetSampleVal += (double)rows[0][columnName];
-                    SampNum++;
+                    sampleValueSum += (double)rows[0][columnName];
+                    sampleNum++;
                 }
             }
 
-            if (SampNum > 0)
+            if (sampleNum > 0)
             {
-                returnValue = GetSampleVal / SampNum;
+                returnValue = sampleValueSum / sampleNum;
             }
         }
 
@@ -958,7 +958,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
 
         private void CopyQCSettings(QCConfigDataSet.AnalyteRow analyteRow, 
                                                 QuantitationDataSet.TargetCompoundRow elemRow,
-                                                QCConfigDataSet.QCSampleRow qcSampel)
+                                                QCConfigDataSet.QCSampleRow qcSample)
         {
             bool isSpikeRecovery = false;
 
@@ -1061,23 +1061,23 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                 elemRow.QCReportFlag = analyteRow.Report;
             }
 
-            if (!qcSampel.IsFilterMeasuredValueNull())
+            if (!qcSample.IsFilterMeasuredValueNull())
             {
-                if (qcSampel.FilterMeasuredValue == MeasValue.ConcentrationDifferenceDividedBySpikeAmount.ToString() ||
-                                  qcSampel.FilterMeasuredValue == MeasValue.SpikeRecovery.ToString() ||
-                                            qcSampel.FilterMeasuredValue == MeasValue.ConcentrationDifferenceWithMultiplierDividedBySpikeAmount.ToString() ||
-                                                    qcSampel.FilterMeasuredValue == MeasValue.SpikeRecoveryWithMultiplier.ToString())
+                if (qcSample.FilterMeasuredValue == MeasValue.ConcentrationDifferenceDividedBySpikeAmount.ToString() ||
+                                  qcSample.FilterMeasuredValue == MeasValue.SpikeRecovery.ToString() ||
+                                            qcSample.FilterMeasuredValue == MeasValue.ConcentrationDifferenceWithMultiplierDividedBySpikeAmount.ToString() ||
+                                                    qcSample.FilterMeasuredValue == MeasValue.SpikeRecoveryWithMultiplier.ToString())
                 {
                     isSpikeRecovery = true;
                 }
             }
 
-            if (!qcSampel.IsMainMeasuredValueNull())
+            if (!qcSample.IsMainMeasuredValueNull())
             {
-                if (qcSampel.MainMeasuredValue == MeasValue.ConcentrationDifferenceDividedBySpikeAmount.ToString() ||
-                                  qcSampel.MainMeasuredValue == MeasValue.SpikeRecovery.ToString() ||
-                                            qcSampel.MainMeasuredValue == MeasValue.ConcentrationDifferenceWithMultiplierDividedBySpikeAmount.ToString() ||
-                                                    qcSampel.MainMeasuredValue == MeasValue.SpikeRecoveryWithMultiplier.ToString())
+                if (qcSample.MainMeasuredValue == MeasValue.ConcentrationDifferenceDividedBySpikeAmount.ToString() ||
+                                  qcSample.MainMeasuredValue == MeasValue.SpikeRecovery.ToString() ||
+                                            qcSample.MainMeasuredValue == MeasValue.ConcentrationDifferenceWithMultiplierDividedBySpikeAmount.ToString() ||
+                                                    qcSample.MainMeasuredValue == MeasValue.SpikeRecoveryWithMultiplier.ToString())
                 {
                     isSpikeRecovery = true;
                 }
