@@ -55,9 +55,9 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
         public void UpdateAll()
         {
             CreateQCSamples();
-            foreach (QCSample qcSampleRow in this.m_qcSampleList)
+            foreach (QCSample qcSample in this.m_qcSampleList)
             {
-                qcSampleRow.Evaluate();
+                qcSample.Evaluate();
             }
         }
 
@@ -84,7 +84,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                 {
                     if (!typedSampleQcRow.IsISTDTypeIDNull())
                         typedIstdQcRow = m_qcWrapper.GetQCSample(typedSampleQcRow.GroupID, typedSampleQcRow.ISTDTypeID);
-                    QCSample qcSampleRow = new QCSample(batchRow, typedSampleQcRow, typedIstdQcRow, m_BatchPath);
+                    QCSample qcSample = new QCSample(batchRow, typedSampleQcRow, typedIstdQcRow, m_BatchPath);
 
                     QCConfigDataSet.QCSampleRow referSampleRow;
                     if (!typedSampleQcRow.IsReferenceSampleIDNull())
@@ -94,7 +94,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                         {
                             if (!referSampleRow.IsShortNameNull())
                             {
-                                qcSampleRow.ReferringSampleRows = GetReferringSamples(referSampleRow.ShortName, batchRow, average);
+                                qcSample.ReferringSampleRows = GetReferringSamples(referSampleRow.ShortName, batchRow, average);
                             }
                             else
                             {
@@ -116,7 +116,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                         {
                             if (!referSampleRow.IsShortNameNull())
                             {
-                                qcSampleRow.IstdReferringSampleRows = GetReferringSamples(referSampleRow.ShortName, batchRow, average);
+                                qcSample.IstdReferringSampleRows = GetReferringSamples(referSampleRow.ShortName, batchRow, average);
                             }
                             else
                             {
@@ -130,7 +130,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                             throw new ApplicationException();
                         }
                     }
-                    this.m_qcSampleList.Add(qcSampleRow);
+                    this.m_qcSampleList.Add(qcSample);
                 }
             }
         }

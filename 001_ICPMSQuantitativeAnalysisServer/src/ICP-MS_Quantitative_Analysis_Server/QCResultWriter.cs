@@ -166,7 +166,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                     m_qcSample.GetErrorActionInfo(qcResult, ref cInfo.actionNum1, ref cInfo.actionNum2, ref cInfo.allowdNum);
                 }
 
-                if (qcResult.LowHigh == 1)
+                if (qcResult.LowHigh == QCSample.LowHigh_High)
                 {
                     numMass = cInfo.num_High;
                 }
@@ -182,7 +182,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
 
                 IcpIniFile.WritePrivateProfileString(qcResult.Criteria, keyString, valueString, iniFileName);
 
-                if (qcResult.LowHigh == 1)
+                if (qcResult.LowHigh == QCSample.LowHigh_High)
                 {
                     cInfo.num_High++;
                 }
@@ -194,7 +194,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
                 if (qcResult.Result == (short)QCCheckResultCode.Fail 
                     || qcResult.Result == (short)QCCheckResultCode.Critical)
                 {
-                    if (qcResult.LowHigh == 1)
+                    if (qcResult.LowHigh == QCSample.LowHigh_High)
                     {
                         cInfo.num_HighError++;
                     }
@@ -215,7 +215,7 @@ namespace Agilent.MassSpectrometry.Icpms.DataAnalysis
 
         private string GetKeyString(QCResult result, int numMass)
         {
-            if (result.LowHigh == 1)
+            if (result.LowHigh == QCSample.LowHigh_High)
             {
                 return string.Format("HG{0}", numMass);
             }
